@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Microsoft;
-using Microsoft.Runtime.CompilerServices;
 
 namespace PriraRa.Installer.Models
 {

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft;
 using PriraRa.Installer.Models;
-using PriraRa.Installer.Properties;
 using PriraRa.Installer.Services;
 using PriraRa.Installer.Services.Mt;
 using PriraRa.Installer.Services.Sdk;
