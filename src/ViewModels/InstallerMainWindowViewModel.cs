@@ -307,9 +307,11 @@ namespace PriraRa.Installer.ViewModels
                         _progressExecutor.StepProgress, unitedToken),
                     totalWeight).ConfigureAwait(false);
             }
-            catch (TaskCanceledException tce)
+            catch (OperationCanceledException oce)
             {
-                Logger.Log(tce);
+                // Channel.ReadAll throws OperationCanceledException when the timeout ends its wait;
+                // TaskCanceledException derives from it.
+                Logger.Log(oce);
                 return null;
             }
             catch (Exception e)
