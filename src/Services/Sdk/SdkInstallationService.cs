@@ -89,9 +89,9 @@ namespace PriraRa.Installer.Services.Sdk
                 var output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
 
-                // A line matches whenever it contains the version text anywhere, so any SDK entry
-                // whose listing includes "6.0.100" counts as installed.
-                return output.Split('\n').Any(line => line.Contains(AssetVersion));
+                // Each line starts with the SDK version followed by a space, so a preview such as
+                // "6.0.100-rc.2..." does not count as 6.0.100.
+                return output.Split('\n').Any(line => line.StartsWith(AssetVersion + " "));
             }
         }
 
