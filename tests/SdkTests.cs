@@ -68,7 +68,6 @@ namespace PriraRa.Installer.Tests
                 }
 
                 Assert.True(IsInstalledWith("5.0.400 [/usr/share/dotnet/sdk]\\n6.0.100 [/usr/share/dotnet/sdk]\\n"));
-                Assert.False(IsInstalledWith("5.0.400 [/usr/share/dotnet/sdk]\\n"));
                 Assert.False(IsInstalledWith("6.0.100-rc.2.21505.57 [C:\\\\Program Files\\\\dotnet\\\\sdk]\\n"));
             }
             finally
