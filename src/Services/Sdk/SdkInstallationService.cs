@@ -22,6 +22,7 @@ namespace PriraRa.Installer.Services.Sdk
         private const string SdkDownloadFailed = "SDK download failed";
         private const string DownloadedSdkFileIsCorrupted = "The downloaded SDK file is corrupted";
         private const string CouldNotFindAWorkingSdkWebPath = "Could not find a working SDK web path";
+        private const string SdkInstallationFailed = "SDK installation failed";
 
         private const string InstallationRootPath = @"%LocalAppData%\Microsoft\dotnet";
         private const string InstallationTempPath = InstallationRootPath + @"\temp";
@@ -280,6 +281,12 @@ namespace PriraRa.Installer.Services.Sdk
                 if (!process.HasExited)
                 {
                     await _installationTaskCompletionSource.Task;
+                }
+
+                // 3010 is the installer's success that asks for a restart, which /norestart defers.
+                if (process.ExitCode != 0 && process.ExitCode != 3010)
+                {
+                    throw new Exception(SdkInstallationFailed);
                 }
 
                 await progress.ReportAsync(100, InstallingStepName);
