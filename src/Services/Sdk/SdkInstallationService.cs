@@ -208,7 +208,7 @@ namespace PriraRa.Installer.Services.Sdk
             {
                 if (cancellationToken.IsCancellationRequested)
                 {
-                    break;
+                    throw new OperationCanceledException(cancellationToken);
                 }
 
                 var checkSum = await provider.GetSdkCheckSumAsync(_asset);
@@ -240,7 +240,7 @@ namespace PriraRa.Installer.Services.Sdk
             {
                 if (cancellationToken.IsCancellationRequested)
                 {
-                    break;
+                    throw new OperationCanceledException(cancellationToken);
                 }
 
                 try
