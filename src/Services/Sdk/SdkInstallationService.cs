@@ -274,7 +274,16 @@ namespace PriraRa.Installer.Services.Sdk
                 // early Exited event finds both in place and can complete the task.
                 MonitorInstallProcess();
 
-                process.Start();
+                try
+                {
+                    process.Start();
+                }
+                catch
+                {
+                    // Stops and releases the timer, which no Exited event will stop.
+                    OnInstallationFinished(process, EventArgs.Empty);
+                    throw;
+                }
 
                 // If the installer has already exited, Exited has fired or will fire, and the wait
                 // is skipped.
