@@ -171,10 +171,17 @@ namespace PriraRa.Installer.Services.Sdk
                     throw new Exception(SdkDownloadFailed);
                 }
 
+                // A server that ignores the Range header answers 200 with the whole file, which then
+                // replaces the partial file instead of being appended to it.
+                if (response.StatusCode == HttpStatusCode.OK)
+                {
+                    _initialLength = 0;
+                }
+
                 var contentLength = response.ContentLength;
 
                 using (var input = response.GetResponseStream())
-                using (var output = new FileStream(_downloadTargetPath, FileMode.Append, FileAccess.Write, FileShare.None))
+                using (var output = new FileStream(_downloadTargetPath, _initialLength > 0 ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     // Reads use 1 MiB blocks, and progress is reported once per block.
                     const int blockSize = 1048576;
