@@ -62,9 +62,9 @@ namespace PriraRa.Installer.Services.Sdk
             _asset = new SdkAsset(
                 AssetType,
                 AssetVersion,
-                $"dotnet-sdk-{AssetVersion}-win-{ArchitectureToString.ToVersion(architecture)}{FileTypeToString.ToExtension(FileType.Exe)}",
+                $"dotnet-sdk-{AssetVersion}-win-{ArchitectureToString.ToVersion(architecture)}{FileTypeToString.ToExtension(AssetFileType)}",
                 architecture,
-                FileType.Exe);
+                AssetFileType);
 
             // The environment variable is expanded once here, so every temp path afterwards is
             // absolute.
