@@ -187,11 +187,11 @@ namespace PriraRa.Installer.Services.Sdk
                     const int blockSize = 1048576;
 
                     var buffer = new byte[blockSize];
-                    int totalBytes;
+                    int bytesRead;
 
-                    while ((totalBytes = await input.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
+                    while ((bytesRead = await input.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
                     {
-                        await output.WriteAsync(buffer, 0, totalBytes, cancellationToken);
+                        await output.WriteAsync(buffer, 0, bytesRead, cancellationToken);
 
                         // With a ranged request ContentLength counts only the remaining bytes, so
                         // the total is that plus the bytes already on disk; output.Length includes
