@@ -6,7 +6,7 @@ namespace PriraRa.Installer.Services.Sdk
     /// </summary>
     public static class ArchitectureToString
     {
-        public static string ToVersion(Architecture architecture)
+        public static string ToFileNamePart(Architecture architecture)
         {
             switch (architecture)
             {

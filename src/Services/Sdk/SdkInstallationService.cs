@@ -62,7 +62,7 @@ namespace PriraRa.Installer.Services.Sdk
             _asset = new SdkAsset(
                 AssetType,
                 AssetVersion,
-                $"dotnet-sdk-{AssetVersion}-win-{ArchitectureToString.ToVersion(architecture)}{FileTypeToString.ToExtension(AssetFileType)}",
+                $"dotnet-sdk-{AssetVersion}-win-{ArchitectureToString.ToFileNamePart(architecture)}{FileTypeToString.ToExtension(AssetFileType)}",
                 architecture,
                 AssetFileType);
 
