@@ -25,7 +25,7 @@ namespace PriraRa.Installer.Services.Mt
             IEaPathProvider pathProvider = new RoamingEaPathProvider(channel);
             // Runs the search in the background while the loop below copies each folder as soon as
             // it arrives.
-            var t = pathProvider.FindEaPathsAsync(cancellationToken);
+            var searchTask = pathProvider.FindEaPathsAsync(cancellationToken);
             bool anyCopied = false;
 
             int progressValue = 0;
@@ -43,7 +43,7 @@ namespace PriraRa.Installer.Services.Mt
             }
 
             // Awaited after the loop so a faulted or canceled search still surfaces here.
-            await t;
+            await searchTask;
 
             if (anyCopied)
             {
