@@ -84,12 +84,10 @@ namespace PriraRa.Installer.Services.Mt
 
                 // Matched Experts folders are not searched further. Recursion is lazy, so folders
                 // reach the channel one by one as the walk goes on.
-                var foundFolders = matchedFolders.Concat(
+                return matchedFolders.Concat(
                     directories
                         .Except(matchedFolders)
                         .SelectMany(d => FindFolders(d, directoryToFind, cancellationToken)));
-                
-                return foundFolders;
             }
             catch (Exception exception)
             {

@@ -14,8 +14,7 @@ namespace PriraRa.Installer.ViewModels.Base.Extensions
             var newFirstWord = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(firstWord);
 
             var firstWordLength = str.Split(' ')[0].Length;
-            str = newFirstWord + str.Substring(firstWordLength);
-            return str;
+            return newFirstWord + str.Substring(firstWordLength);
         }
     }
 }
